@@ -1,0 +1,26 @@
+using System;
+
+namespace BalancaAutomatica.Impressao.Dados
+{
+    /// <summary>
+    /// Dados do template ‚Äúteste de impress√£o‚Äù: confirma o papel e que a impressora
+    /// selecionada recebe o comando (e, quando poss√≠vel, qual √©).
+    /// </summary>
+    public sealed class DadosTesteImpressao
+    {
+        /// <summary>Data e hora em que o teste foi emitido.</summary>
+        public DateTime DataImpressao { get; set; } = DateTime.Now;
+
+        /// <summary>
+        /// Nome da impressora que vai imprimir, como o Windows o conhece, ou <c>null</c>
+        /// quando n√£o foi poss√≠vel consult√°-la.
+        /// </summary>
+        public String? NomeImpressora { get; set; }
+
+        /// <summary>
+        /// Quantas colunas uma linha da fonte normal comporta ‚Äî inform√°tica √∫til para
+        /// diagnosticar desalinhamentos de texto no papel.
+        /// </summary>
+        public Int32 ColunasFonteNormal { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+namespace BalancaAutomatica.Impressao.PreVisualizacao;
+
+using BalancaAutomatica.Impressao.Documento;
+using BalancaAutomatica.Impressao.EscPos;
+
+/// <summary>Linha de texto em posição absoluta na página.</summary>
+public sealed record LinhaTextoPreVisualizacao(
+    double X, double Y, double Largura, double Altura,
+    string Texto,
+    double LarguraCaractere,
+    double AlturaCaractere,
+    EstiloTexto Estilo,
+    bool Auxiliar = false) : ElementoPreVisualizacao(X, Y, Largura, Altura);
+
+/// <summary>Logotipo já convertido em raster monocromático.</summary>
+public sealed record LogoPreVisualizacao(
+    double X, double Y, double Largura, double Altura,
+    RasterMonocromatico Raster) : ElementoPreVisualizacao(X, Y, Largura, Altura);
