@@ -7,7 +7,7 @@ public interface IBalanca : IAsyncDisposable
 {
     IProtocoloBalanca Protocolo { get; }
 
-    Task<LeituraBalanca> LerAsync(CancellationToken ct = default);
+    Task<LeituraBalanca?> LerAsync(CancellationToken ct = default);
 
     Task<ResultadoTesteBalanca> TestarAsync(CancellationToken ct = default);
 }

@@ -16,8 +16,8 @@ internal sealed class ProtocoloUranoUs31 : ProtocoloBase
             return (0, texto.Contains("III", StringComparison.Ordinal) || texto.Contains("NNN", StringComparison.Ordinal));
         }
 
-        // Group 1 keeps the leading space or minus; "-12.345" gives the digit runs "12" and "345",
-        // and only 12 g is read.
+        // Group 1 keeps the leading space or minus; the dot is dropped, so "-12.345" gives 12345 g,
+        // read as -12.345 kg.
         return (Telegrama.PesoEmGramas(match.Groups[1].Value), false);
     }
 }

@@ -248,7 +248,7 @@ public sealed partial class DetectorBalanca
             grupo[0],
             formato,
             logger: null,
-            rebaixarNivelLogDados: false,
+            logarLeiturasBrutas: false,
             opcoes: _opcoes,
             criarPorta: () => _criarPorta(formato),
             relogio: _relogio);
