@@ -19,7 +19,7 @@ public sealed class ConfiguracaoTerminal
 
     public bool HabilitarAudio { get; set; } = true;
 
-    public Voz Voz { get; set; } = Voz.Padrao;
+    public Voz Voz { get; set; } = Voz.Feminina01;
 
     public bool UsarAudioPesagemCustomizado { get; set; }
 

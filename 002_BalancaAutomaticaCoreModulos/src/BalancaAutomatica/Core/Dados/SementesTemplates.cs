@@ -7,5 +7,5 @@ namespace BalancaAutomatica.Core.Dados;
 /// O conteúdo é retornado como dados tipados para popular o banco de dados.
 /// </summary>
 public sealed record SementesTemplates(
-    IReadOnlyList<(string Nome, string Conteudo)> ModelosComanda,
-    IReadOnlyList<(string Nome, int Ordem, string Conteudo)> ComplementosComanda);
+    IReadOnlyList<(string Titulo, string Template)> ModelosComanda,
+    IReadOnlyList<(string Titulo, int Ordem, string Template)> ComplementosComanda);
