@@ -32,7 +32,7 @@ public static class ServiceCollectionExtensions
         // configuration go unused.
         services.TryAddSingleton(opcoes);
         services.TryAddSingleton<ISpoolerImpressao, SpoolerWindows>();
-        services.TryAddSingleton<ImpressoraVirtual>();
+        services.TryAddSingleton<ImpressoraVirtual.ImpressoraVirtual>();
         services.TryAddSingleton<ServicoImpressao>();
         // Forwards the interface to the concrete singleton, so both resolve to one shared
         // instance.

@@ -14,7 +14,11 @@ public sealed record OpcoesEscPos(
     int PaginaCodigo = 860,
     int LinhasAvancoAntesDoCorte = 3,
     int AlturaCodigoBarras = 80,
-    bool DitheringLogo = false);
+    bool DitheringLogo = false)
+{
+    /// <summary>Os valores padrão do envio real.</summary>
+    public static OpcoesEscPos Padrao { get; } = new();
+}
 
 /// <summary>
 /// Codificador ESC/POS. Converte <see cref="DocumentoImpressao"/> em bytes; não conversa com

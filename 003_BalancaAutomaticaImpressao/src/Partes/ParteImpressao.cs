@@ -38,7 +38,7 @@ public static class PartesComanda
                 Logo: logo,
                 TipoCodigoBarras: tipoCodigoBarras,
                 CorteAposParte: indice < templates.Count - 1
-                    ? TipoCorte.ParcialComAvanco
+                    ? TipoCorte.Parcial
                     : TipoCorte.Nenhum))
             .ToList();
     }

@@ -16,3 +16,8 @@ public sealed record LinhaTextoPreVisualizacao(
 public sealed record LogoPreVisualizacao(
     double X, double Y, double Largura, double Altura,
     RasterMonocromatico Raster) : ElementoPreVisualizacao(X, Y, Largura, Altura);
+
+/// <summary>Aviso no lugar de um bloco que não pôde ser montado.</summary>
+public sealed record AvisoPreVisualizacao(
+    double X, double Y, double Largura, double Altura,
+    string Mensagem) : ElementoPreVisualizacao(X, Y, Largura, Altura);

@@ -4,11 +4,7 @@ namespace BalancaAutomatica.Impressao.PreVisualizacao;
 /// Página montada para a pré-visualização: folhas e elementos posicionados,
 /// com dimensões em pontos.
 /// </summary>
-public sealed record PaginaPreVisualizacao(
-    double LarguraPapel,
-    double Altura,
-    IReadOnlyList<FolhaPreVisualizacao> Folhas,
-    IReadOnlyList<ElementoPreVisualizacao> Elementos)
+public sealed partial record PaginaPreVisualizacao
 {
     public bool EstaVazia => this.Elementos.Count == 0;
 

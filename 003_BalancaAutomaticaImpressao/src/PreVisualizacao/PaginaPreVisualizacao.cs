@@ -5,7 +5,7 @@ namespace BalancaAutomatica.Impressao.PreVisualizacao;
 /// <param name="Altura">Altura total do papel em milimetros.</param>
 /// <param name="Folhas">Bandas cortadas entre os cortes do documento.</param>
 /// <param name="Elementos">Elementos concretos montados (textos, imagens, codigos de barras e cortes).</param>
-public sealed record PaginaPreVisualizacao(
+public sealed partial record PaginaPreVisualizacao(
     double Largura,
     double Altura,
     IReadOnlyList<FolhaPreVisualizacao> Folhas,
