@@ -5,13 +5,13 @@ using BalancaAutomatica.Impressao.Excecoes;
 using BalancaAutomatica.Impressao.ImpressoraVirtual;
 using BalancaAutomatica.Impressao.Partes;
 using BalancaAutomatica.Impressao.Servico;
+using BalancaAutomatica.Impressao.Templates;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace BalancaAutomatica.Testes.Impressao;
 
 public sealed class ImpressaoTestes : IDisposable
 {
-    private const string Comanda = "<p>Comanda {{ pesagem.numero }}</p><p>{{ moeda pesagem.total }}</p>";
     private readonly Apoio _apoio = new();
 
     [Fact]
@@ -21,7 +21,8 @@ public sealed class ImpressaoTestes : IDisposable
         var impressora = servicos.GetRequiredService<ImpressoraVirtual>();
         ImpressaoVirtual? avisada = null;
         impressora.DocumentoImpresso += (_, impressao) => avisada = impressao;
-        var partes = PartesComanda.Montar(Comanda, Apoio.Comanda(), ["<p>Extra 1</p>", "<p>Extra 2</p>"]);
+        var partes = PartesComanda.Montar(TemplatesPadrao.ModelosComanda[0].Conteudo, Apoio.Comanda(),
+            TemplatesPadrao.Complementos.Take(2).Select(c => c.Conteudo));
 
         await servicos.GetRequiredService<IServicoImpressao>().ImprimirAsync(partes, new ConfiguracaoImpressora("", 48, true, true));
 
@@ -31,7 +32,7 @@ public sealed class ImpressaoTestes : IDisposable
         Assert.Equal(new BlocoCorte(TipoCorte.Parcial), avisada.Documentos[0].Blocos[^1]);
         Assert.Equal(new BlocoCorte(TipoCorte.Parcial), avisada.Documentos[1].Blocos[^1]);
         Assert.Equal(new BlocoCorte(TipoCorte.Total), avisada.Documentos[2].Blocos[^1]);
-        Assert.Contains("Comanda 57", avisada.TextoPlano);
+        Assert.Contains("COMANDA 57", avisada.TextoPlano);
         Assert.Contains("R$ 18,03", avisada.TextoPlano);
         var caminho = avisada.CaminhoArquivo!;
         Assert.StartsWith(Path.Combine(_apoio.Pasta, "virtual"), caminho);
