@@ -4,7 +4,6 @@
 // O login confere login e senha dados ao iniciar e emite um token novo; adicionar produto confere o
 // token e a loja, guarda o produto na sua comanda e o mostra no console. Os endereços vêm de enderecos.json.
 using System.Collections.Concurrent;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 var opcoes = new Dictionary<string, string> { ["porta"] = "5055", ["login"] = "caixa", ["senha"] = "segredo", ["store"] = "loja-1" };
@@ -16,7 +15,8 @@ builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.WebHost.UseUrls($"http://127.0.0.1:{opcoes["porta"]}");
 var app = builder.Build();
 
-var enderecos = JsonSerializer.Deserialize<List<JsonObject>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "enderecos.json")))!
+var enderecos = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "enderecos.json")))!["enderecos"]!.AsArray()
+    .Select(e => e!.AsObject())
     .ToDictionary(e => new string(e["cep"]!.GetValue<string>().Where(char.IsAsciiDigit).ToArray()));
 var tokens = new ConcurrentDictionary<string, bool>();
 var comandas = new ConcurrentDictionary<int, ConcurrentQueue<JsonNode>>();
