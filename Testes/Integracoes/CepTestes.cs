@@ -62,7 +62,6 @@ public class CepTestes
         var cep = servicos.GetRequiredService<IServicoCep>();
 
         var consultas = Enumerable.Range(0, 5).Select(_ => cep.ConsultarCepAsync("01001-000")).ToList();
-        await Task.Delay(200);
         liberar.SetResult();
         var respostas = await Task.WhenAll(consultas);
 
