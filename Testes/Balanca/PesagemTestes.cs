@@ -49,6 +49,15 @@ public class PesagemTestes
     }
 
     [Fact]
+    public void PratoVazioNuncaEstabilizaMesmoComUmaLeituraExigida()
+    {
+        var maquina = new MaquinaEstadoPesagem(new OpcoesPesagem(1, 0));
+
+        Assert.Equal([new PesoAferido(0)], maquina.Processar(Leitura(0)).Concat(maquina.Processar(Leitura(0))));
+        Assert.False(maquina.Estabilizado);
+    }
+
+    [Fact]
     public void SobrecargaPesoDesconhecidoEFaltaDeLeituraQuebramASequencia()
     {
         var maquina = new MaquinaEstadoPesagem(new OpcoesPesagem(2, 0));

@@ -3,6 +3,8 @@ using BalancaAutomatica.Core.Modulos.Comandas.Enums;
 using BalancaAutomatica.Core.Modulos.Pesagens.Entidades;
 using BalancaAutomatica.Core.Modulos.Precos.Enums;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace BalancaAutomatica.Testes.Core;
 
@@ -104,6 +106,23 @@ public sealed class InicializadorBancoTestes : IDisposable
             Assert.Equal(agora.DateTime, progresso.AssistenteConcluidoEm);
             Assert.Equal(agora.DateTime, progresso.BalancaTestadaEm);
         }
+    }
+
+    [Fact]
+    public async Task MigracaoDesfeitaAteOZeroSobeDeNovo()
+    {
+        await using var db = Abrir();
+        var migrador = db.GetService<IMigrator>();
+        var tabelas = () => db.Database
+            .SqlQueryRaw<string>("SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT LIKE '__EFMigrations%'")
+            .ToListAsync();
+
+        await migrador.MigrateAsync();
+        await migrador.MigrateAsync("0");
+        Assert.Empty(await tabelas());
+
+        await migrador.MigrateAsync();
+        Assert.Equal(db.Model.GetEntityTypes().Select(e => e.GetTableName()).Order(), (await tabelas()).Order());
     }
 
     public void Dispose() => Directory.Delete(_pasta, recursive: true);

@@ -114,7 +114,7 @@ public sealed class MaquinaEstadoPesagem
         // Zero readings never count as matching, so an empty scale never stabilizes. Example:
         // required 3, readings 100, 100.004, 100.002 give counts 1, 2, 3 and stabilize on the
         // third.
-        _leiturasIguais = pesoLiquido != 0 && Igual(pesoLiquido, pesoReferencia) ? _leiturasIguais + 1 : 1;
+        _leiturasIguais = pesoLiquido == 0 ? 0 : Igual(pesoLiquido, pesoReferencia) ? _leiturasIguais + 1 : 1;
         Estabilizado = _leiturasIguais >= Opcoes.LeiturasIguaisNecessarias;
         if (Estabilizado)
         {

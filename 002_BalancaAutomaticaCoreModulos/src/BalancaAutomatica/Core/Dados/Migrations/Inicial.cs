@@ -432,6 +432,9 @@ namespace BalancaAutomatica.Core.Dados.Migrations
             migrationBuilder.DropTable(
                 name: "ProdutosAdicionaisComanda");
 
+            migrationBuilder.DropTable(
+                name: "ProgressoImplantacao");
+
             // Precos, ConfiguracaoComanda and ModelosComanda are dropped after the others. With
             // SQLite foreign keys enforced, dropping a table that another table still references
             // may fail, so keep referencing tables earlier in this list.
