@@ -24,7 +24,8 @@ public class EscPosTestes
             (byte)'A', 0x87, 0x84, (byte)'o', (byte)' ', (byte)' ', 0x0A,
             0x1B, (byte)'E', 0, 0x1B, (byte)'-', 0, 0x1D, (byte)'!', 0, 0x1B, (byte)'M', 0,
         }, bytes);
-        Assert.Equal([0x1B, (byte)'M', 1, (byte)'a', 0x0A], Codificar(new BlocoTexto(["a  "], EstiloTexto.Padrao))[3..8]);
+        Assert.Equal([0x1B, 0x61, 0, (byte)'a', 0x0A], Codificar(new BlocoTexto(["a  "], EstiloTexto.Padrao))[..5]);
+        Assert.Equal([0x1B, 0x61, 0, 0x1B, (byte)'M', 1, (byte)'a', 0x0A], Codificar(new BlocoTexto(["a"], new EstiloTexto(Tamanho: TamanhoFonte.Pequena)))[..8]);
         Assert.Equal("Ação ?", new CodificadorEscPos().ComoImpresso("Ação €"));
         Assert.Throws<ExcecaoImpressao>(() => new CodificadorEscPos(new OpcoesEscPos(PaginaCodigo: 1234)));
     }

@@ -77,7 +77,7 @@ public sealed class ImpressaoTestes : IDisposable
         Assert.Equal([0x1B, 0x40, 0x1B, (byte)'t', 3], impresso[..5]);
         Assert.True(impresso.AsSpan().IndexOf("Ola"u8) > 0);
         Assert.Equal([0x1D, (byte)'V', 0], impresso[^3..]);
-        Assert.Contains("\"Sala\"", erro.Message);
+        Assert.StartsWith("Não foi possível abrir na impressora \"Sala\" (erro", erro.Message);
         Assert.Contains("1801", erro.Message);
         Assert.Empty(Directory.GetFiles(Path.Combine(impressoras, "Cozinha")));
     }

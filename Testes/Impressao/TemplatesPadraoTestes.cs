@@ -22,6 +22,8 @@ public sealed class TemplatesPadraoTestes : IDisposable
         return documento.ParaTextoPlano();
     }
 
+    private static int Regras(string texto) => texto.Split('\n').Count(l => l.StartsWith('+'));
+
     public static TheoryData<string, int> Modelos()
     {
         var dados = new TheoryData<string, int>();
@@ -35,11 +37,15 @@ public sealed class TemplatesPadraoTestes : IDisposable
     [MemberData(nameof(Modelos))]
     public void ModeloDeComandaMostraNumeroPesoETotal(string titulo, int colunas)
     {
-        var texto = Texto(TemplatesPadrao.ModelosComanda.Single(m => m.Titulo == titulo).Conteudo, Apoio.Comanda(), colunas);
+        var modelo = TemplatesPadrao.ModelosComanda.Single(m => m.Titulo == titulo).Conteudo;
+        var texto = Texto(modelo, Apoio.Comanda(), colunas);
+        var precoFixo = Apoio.Comanda();
+        (precoFixo.Pesagem.Modalidade, precoFixo.Pesagem.PesoAferido, precoFixo.Pesagem.Total) = (ModalidadePesagem.Fixo, 0m, 45m);
 
         Assert.Contains("57", texto);
         Assert.Contains("0,452", texto);
         Assert.Contains("R$ 18,03", texto);
+        Assert.DoesNotContain("kg", Texto(modelo, precoFixo, colunas));
     }
 
     [Theory]
@@ -52,14 +58,17 @@ public sealed class TemplatesPadraoTestes : IDisposable
         Assert.Equal([1, 2, 3, 4, 5], TemplatesPadrao.Complementos.Select(c => c.Ordem));
         Assert.All(TemplatesPadrao.Complementos, c => Assert.False(c.Ativo));
         Assert.Contains("Comanda 57", textos[0]);
-        Assert.Contains("Restaurante Sabor", textos[1].ReplaceLineEndings(" "));
+        Assert.Contains("Na Restaurante Sabor a comida é feita todos os dias com ingredientes frescos, escolhidos logo cedo. O bufê é reposto durante todo o almoço e você paga", textos[1].ReplaceLineEndings(" "));
         Assert.Contains("COMANDA-57 (CODE128)", textos[2]);
         Assert.Contains("R$ 18,03", textos[3]);
+        Assert.Equal(2, Regras(textos[3]));
         Assert.Contains("SOBREMESA", textos[4]);
     }
 
-    [Fact]
-    public void RelatoriosListaDePrecosETesteMostramOsNumerosDasClasses()
+    [Theory]
+    [InlineData(48)]
+    [InlineData(32)]
+    public void RelatoriosListaDePrecosETesteMostramOsNumerosDasClasses(int colunas)
     {
         var empresa = new DadosEmpresa { Nome = "Restaurante Sabor" };
         var inicio = new DateTime(2026, 10, 1);
@@ -69,7 +78,7 @@ public sealed class TemplatesPadraoTestes : IDisposable
             new() { Numero = 2, Data = inicio.AddHours(13), Descricao = "Refeição", PesoAferido = 0.6m, ValorUnitario = 40m, Total = 24m },
         ];
 
-        var diario = Texto(TemplatesPadrao.RelatorioDiario, new DadosRelatorioDiario { Empresa = empresa, Data = inicio, Pesagens = pesagens });
+        var diario = Texto(TemplatesPadrao.RelatorioDiario, new DadosRelatorioDiario { Empresa = empresa, Data = inicio, Pesagens = pesagens }, colunas);
         Assert.Contains("Restaurante Sabor", diario);
         Assert.Contains("01/10/2026", diario);
         Assert.Contains("1,000 kg", diario);
@@ -83,7 +92,7 @@ public sealed class TemplatesPadraoTestes : IDisposable
             Empresa = empresa, TipoAgrupamento = "MENSAL", Inicio = inicio, Fim = inicio.AddMonths(2).AddDays(-1),
             Itens = [new() { Periodo = "10/2026", QuantidadeComandasEmitidas = 4, PesoTotalAferido = 2m, FaturamentoTotal = 80m },
                      new() { Periodo = "11/2026", QuantidadeComandasEmitidas = 1, PesoTotalAferido = 1m, FaturamentoTotal = 40m }],
-        });
+        }, colunas);
         Assert.Contains("01/10/2026 a 30/11/2026", faturamento);
         Assert.Contains("0,500", faturamento);
         Assert.Contains("R$ 120,00", faturamento);
@@ -94,30 +103,32 @@ public sealed class TemplatesPadraoTestes : IDisposable
         var fluxo = Texto(TemplatesPadrao.RelatorioFluxoPesagens, new DadosRelatorioFluxoPesagens
         {
             Empresa = empresa, Inicio = inicio, Fim = inicio.AddDays(6), Itens = [meioDia, ItemRelatorioFluxoPesagens.DaHora(13)],
-        });
+        }, colunas);
         Assert.Contains("12:00", fluxo);
         Assert.Contains("2,5", fluxo);
         Assert.Contains("R$ 20,00", fluxo);
 
-        var listagem = Texto(TemplatesPadrao.RelatorioListagemPesagens, new DadosRelatorioListagemPesagens { Empresa = empresa, Inicio = inicio, Fim = inicio, Itens = pesagens });
+        var listagem = Texto(TemplatesPadrao.RelatorioListagemPesagens, new DadosRelatorioListagemPesagens { Empresa = empresa, Inicio = inicio, Fim = inicio, Itens = pesagens }, colunas);
         Assert.Contains("01/10 13:00", listagem);
         Assert.Contains("R$ 40,00", listagem);
+        Assert.Contains("Refeição", listagem);
 
         var porPreco = Texto(TemplatesPadrao.RelatorioVendaPorPreco, new DadosRelatorioVendaPorPreco
         {
             Empresa = empresa, Inicio = inicio, Fim = inicio,
             Itens = [new() { Descricao = "Refeição", NumeroComandas = 2, PesoAferido = 1m, Quantidade = 1m, Total = 40m },
                      new() { Descricao = "Churrasco", NumeroComandas = 1, Quantidade = 1m, Total = 29.9m }],
-        });
+        }, colunas);
         Assert.Contains("Churrasco", porPreco);
         Assert.Contains("R$ 69,90", porPreco);
+        Assert.All(new[] { diario, faturamento, fluxo, listagem, porPreco }, relatorio => Assert.Equal(2, Regras(relatorio)));
 
-        var lista = Texto(TemplatesPadrao.ListaPrecos, new DadosListaPrecos { Itens = [new() { TeclaAtalho = "1", Titulo = "Refeição", Valor = 39.9m }] });
-        Assert.Contains("Comanda em branco", lista);
+        var lista = Texto(TemplatesPadrao.ListaPrecos, new DadosListaPrecos { Itens = [new() { TeclaAtalho = "1", Titulo = "Refeição", Valor = 39.9m }] }, colunas);
+        Assert.Contains("Número 0|Comanda em", lista);
         Assert.Contains("__________", lista);
         Assert.Contains("R$ 39,90", lista);
 
-        var teste = Texto(TemplatesPadrao.TesteImpressao, new DadosTesteImpressao { NomeImpressora = "Térmica 80", ColunasFonteNormal = 48 });
+        var teste = Texto(TemplatesPadrao.TesteImpressao, new DadosTesteImpressao { NomeImpressora = "Térmica 80", ColunasFonteNormal = 48 }, colunas);
         Assert.Contains("Térmica 80", teste);
         Assert.Contains("Colunas da fonte normal: 48", teste);
     }

@@ -186,7 +186,7 @@ public sealed class CodificadorEscPos
         // ESC a — selecionar alinhamento (1B 61 0=esquerda)
         Escrever(saida, Esc, 0x61, 0);
         // ESC M — seleção de fonte (1 = Fonte B).
-        if (estilo.Tamanho == TamanhoFonte.Normal)
+        if (estilo.Tamanho == TamanhoFonte.Pequena)
         {
             Escrever(saida, Esc, (byte)'M', 1);
         }

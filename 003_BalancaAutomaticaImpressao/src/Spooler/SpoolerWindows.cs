@@ -17,7 +17,7 @@ public sealed class SpoolerWindows : ISpoolerImpressao
     {
         if (!OpenPrinterW(nomeImpressora, out var impressora, 0))
         {
-            throw Falha(nomeImpressora, "abrir a impressora");
+            throw Falha(nomeImpressora, "abrir");
         }
 
         var documento = Marshal.StringToHGlobalUni(nomeDocumento);
