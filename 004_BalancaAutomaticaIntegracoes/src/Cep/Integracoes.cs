@@ -83,7 +83,7 @@ public class ServicoCep(IApiViaCep apiViaCep) : IServicoCep
     {
         try
         {
-            var resp = await apiViaCep.ConsultarAsync(cepNormalizado).ConfigureAwait(false);
+            using var resp = await apiViaCep.ConsultarAsync(cepNormalizado).ConfigureAwait(false);
             // 403 ends the lookup; any other status goes on to parsing, and a body that is not the
             // expected JSON throws into the catch below.
             if (resp.StatusCode == HttpStatusCode.Forbidden) return null;
