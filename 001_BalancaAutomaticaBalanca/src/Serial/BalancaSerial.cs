@@ -29,7 +29,7 @@ public sealed partial class BalancaSerial : IBalanca, IAsyncDisposable
         ILogger<BalancaSerial>? logger = null,
         bool logarLeiturasBrutas = false,
         OpcoesLeituraSerial? opcoes = null)
-        : this(protocolo, configuracao, (ILogger?)logger, logarLeiturasBrutas, opcoes,
+        : this(protocolo, configuracao, logger, logarLeiturasBrutas, opcoes,
             () => new PortaSerialSistema(configuracao))
     {
     }

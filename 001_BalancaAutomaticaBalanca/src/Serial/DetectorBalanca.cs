@@ -39,7 +39,7 @@ public sealed partial class DetectorBalanca
     private readonly Func<ConfiguracaoSerial, IPortaSerial> _criarPorta;
     private readonly ILogger _logger;
     private readonly OpcoesLeituraSerial _opcoes;
-    private readonly TimeProvider _relogio;
+    private readonly TimeProvider? _relogio;
 
     public DetectorBalanca(ILogger<DetectorBalanca>? logger = null)
         : this(configuracao => new PortaSerialSistema(configuracao), logger, OpcoesBusca, null)
@@ -57,7 +57,7 @@ public sealed partial class DetectorBalanca
         _opcoes = opcoes;
         // The relógio is passed on to BalancaSerial as it stands, so it stays null when the public
         // constructor is used.
-        _relogio = relogio!;
+        _relogio = relogio;
     }
 
     /// <summary>Formatos seriais testados para uma porta, em ordem de probabilidade.</summary>
@@ -121,9 +121,9 @@ public sealed partial class DetectorBalanca
     private static IEnumerable<IReadOnlyList<IProtocoloBalanca>> GruposPorComando() =>
         ProtocolosBalanca.Todos
             .GroupBy(p => Convert.ToHexString(p.ComandoSolicitacao.Span))
-            .OrderByDescending(g => g.Any(p => p.Id == "toledo-prix-3"))
+            .OrderByDescending(g => g.Any(p => p.Id == ProtocolosBalanca.IdPadrao))
             .Select(g => (IReadOnlyList<IProtocoloBalanca>)g
-                .OrderByDescending(p => p.Id == "toledo-prix-3")
+                .OrderByDescending(p => p.Id == ProtocolosBalanca.IdPadrao)
                 .ToList());
 
     /// <summary>

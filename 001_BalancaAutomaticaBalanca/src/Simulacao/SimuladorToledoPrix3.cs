@@ -24,7 +24,7 @@ internal sealed class SimuladorToledoPrix3 : IPortaSerial
     public const byte Etx = 0x03;
     public const byte Enq = 0x05;
 
-    private readonly System.Random _aleatorio;
+    private readonly Random _aleatorio;
     private readonly long _inicio;
 
     /// <summary>Relógio do roteiro. Os testes o passam para avançar o tempo sem dormir de verdade.</summary>
@@ -50,7 +50,7 @@ internal sealed class SimuladorToledoPrix3 : IPortaSerial
         ArgumentNullException.ThrowIfNull(relogio);
         _roteiro = roteiro;
         _relogio = relogio;
-        _aleatorio = new System.Random(semente);
+        _aleatorio = new Random(semente);
         _inicio = relogio.GetTimestamp();
     }
 
