@@ -1,7 +1,7 @@
 namespace BalancaAutomatica.Core.Modulos.Acesso.Entidades;
 
 /// <summary>
-/// Configuração de acesso por papel (§15). Um registro único do banco
+/// Configuração de acesso por papel. Um registro único do banco
 /// — o mesmo padrão de ConfiguracaoBalanca.
 /// </summary>
 /// <remarks>
@@ -9,7 +9,7 @@ namespace BalancaAutomatica.Core.Modulos.Acesso.Entidades;
 /// </remarks>
 public sealed class ConfiguracaoAcesso
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>

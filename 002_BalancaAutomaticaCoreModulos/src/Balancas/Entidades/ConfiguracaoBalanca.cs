@@ -11,7 +11,7 @@ namespace BalancaAutomatica.Core.Modulos.Balancas.Entidades;
 /// </remarks>
 public sealed class ConfiguracaoBalanca
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>O modelo da balança — padrão "toledo-prix-3".</summary>

@@ -3,7 +3,7 @@ namespace BalancaAutomatica.Core.Modulos.Comandas.Entidades;
 /// <summary>Um complemento impresso na comanda: um título, a ordem e o template.</summary>
 public sealed class ComplementoComanda
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>Só os ativos são impressos.</summary>

@@ -11,7 +11,7 @@ public sealed class ConfiguracaoComanda
 {
     public const string TemplateCodigoPadrao = "2IIIIIIQQQQQ";
 
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>O modelo de etiqueta escolhido pela operadora em Configurações → Comanda.</summary>

@@ -6,7 +6,7 @@ namespace BalancaAutomatica.Core.Modulos.Comandas.Entidades;
 /// </summary>
 public sealed class ModeloComanda
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>O nome do modelo na lista de Configurações → Comanda.</summary>

@@ -3,7 +3,7 @@ namespace BalancaAutomatica.Core.Modulos.Comandas.Entidades;
 /// <summary>Um produto adicional ligado à configuração da comanda.</summary>
 public sealed class ProdutoAdicionalComanda
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>A configuração a que o produto pertence.</summary>

@@ -3,12 +3,12 @@ using BalancaAutomatica.Core.Modulos.Frases.Entidades;
 namespace BalancaAutomatica.Core.Modulos.Empresas.Entidades;
 
 /// <summary>
-/// A empresa do cliente (§13): o cabeçalho da comanda e o contato do rodapé. O sistema tem
+/// A empresa do cliente: o cabeçalho da comanda e o contato do rodapé. O sistema tem
 /// uma só — um registro único do banco.
 /// </summary>
 public sealed class Empresa
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>

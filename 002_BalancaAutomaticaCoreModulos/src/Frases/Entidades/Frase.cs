@@ -1,12 +1,12 @@
 namespace BalancaAutomatica.Core.Modulos.Frases.Entidades;
 
 /// <summary>
-/// Uma frase do rodapé da comanda (§14), impressa com o autor. A ausência de frases ativas
+/// Uma frase do rodapé da comanda, impressa com o autor. A ausência de frases ativas
 /// apaga o bloco — a expedição <b>nunca</b> falha por falta de frase.
 /// </summary>
 public sealed class Frase
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>Inativa sai do rodapé sem ser apagada — o histórico continua referenciável.</summary>

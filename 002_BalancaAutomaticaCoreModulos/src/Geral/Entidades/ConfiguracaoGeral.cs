@@ -19,7 +19,7 @@ public sealed class ConfiguracaoGeral
     /// <summary>Vermelho — o destaque de origem do sistema e o padrão de todo registro.</summary>
     public const string CorDestaquePadrao = "#E51400";
 
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace BalancaAutomatica.Core.Modulos.Implantacao.Entidades;
 /// </summary>
 public sealed class ProgressoImplantacao
 {
-    // UUID v7 (§2.5.1).
+    // UUID v7.
     public Guid Id { get; set; } = Guid.CreateVersion7();
 
     /// <summary>A chave de licença foi conferida.</summary>

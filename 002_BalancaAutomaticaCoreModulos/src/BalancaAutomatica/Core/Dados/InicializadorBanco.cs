@@ -273,5 +273,5 @@ public static class InicializadorBanco
         }
     }
 
-    internal static Modulos.Precos.Entidades.ValoresPreco Valores(decimal valor) => new() { Valor = valor };
+    internal static ValoresPreco Valores(decimal valor) => new() { Valor = valor };
 }
