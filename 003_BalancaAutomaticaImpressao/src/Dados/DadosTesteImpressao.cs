@@ -3,8 +3,8 @@ using System;
 namespace BalancaAutomatica.Impressao.Dados
 {
     /// <summary>
-    /// Dados do template ‚Äúteste de impress√£o‚Äù: confirma o papel e que a impressora
-    /// selecionada recebe o comando (e, quando poss√≠vel, qual √©).
+    /// Dados do template “teste de impressão”: confirma o papel e que a impressora
+    /// selecionada recebe o comando (e, quando possível, qual é).
     /// </summary>
     public sealed class DadosTesteImpressao
     {
@@ -13,12 +13,12 @@ namespace BalancaAutomatica.Impressao.Dados
 
         /// <summary>
         /// Nome da impressora que vai imprimir, como o Windows o conhece, ou <c>null</c>
-        /// quando n√£o foi poss√≠vel consult√°-la.
+        /// quando não foi possível consultá-la.
         /// </summary>
         public String? NomeImpressora { get; set; }
 
         /// <summary>
-        /// Quantas colunas uma linha da fonte normal comporta ‚Äî inform√°tica √∫til para
+        /// Quantas colunas uma linha da fonte normal comporta — informática útil para
         /// diagnosticar desalinhamentos de texto no papel.
         /// </summary>
         public Int32 ColunasFonteNormal { get; set; }

@@ -3,7 +3,7 @@ using BalancaAutomatica.Impressao.Dados.Comanda;
 
 namespace BalancaAutomatica.Impressao.Dados.Relatorios
 {
-    /// <summary>Um pesagem emitida, como listada em um relat√≥rio da venda.</summary>
+    /// <summary>Um pesagem emitida, como listada em um relatório da venda.</summary>
     public sealed class DadosItemPesagem
     {
         /// <summary>

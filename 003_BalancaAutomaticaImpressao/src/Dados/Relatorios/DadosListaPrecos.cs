@@ -43,8 +43,8 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
         /// <summary>Valor do item; zero (ou negativo) significa "preencher na hora".</summary>
         public Decimal Valor { get; set; }
 
-        /// <summary><c>true</c> quando h√° valor a imprimir; caso contr√°rio uma linha em
-        /// branco no lugar do pre√ßo.</summary>
+        /// <summary><c>true</c> quando há valor a imprimir; caso contrário uma linha em
+        /// branco no lugar do preço.</summary>
         public Boolean PossuiValor => Valor > 0m;
 
         /// <summary>A comanda em branco, primeira linha do folheto.</summary>

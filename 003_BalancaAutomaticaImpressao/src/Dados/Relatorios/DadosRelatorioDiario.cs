@@ -6,9 +6,9 @@ using BalancaAutomatica.Impressao.Dados.Comanda;
 namespace BalancaAutomatica.Impressao.Dados.Relatorios
 {
     /// <summary>
-    /// Dados do relat√≥rio "Relat√≥rio Di√°rio": totais de um dia de venda e a lista
-    /// das pesagens emitidas, com os indicadores derivados ‚Äî todos como propriedades,
-    /// puro c√°lculo local, sem consultar o sistema gerenciador de onde vieram os dados.
+    /// Dados do relatório "Relatório Diário": totais de um dia de venda e a lista
+    /// das pesagens emitidas, com os indicadores derivados — todos como propriedades,
+    /// puro cálculo local, sem consultar o sistema gerenciador de onde vieram os dados.
     /// </summary>
     public sealed class DadosRelatorioDiario
     {
@@ -34,10 +34,10 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
         /// <summary>Soma dos totais.</summary>
         public Decimal Faturamento => Pesagens.Sum(p => p.Total);
 
-        /// <summary>Quantidade de comandas emitidas no plano pagamento √Ý vontade do cliente.</summary>
+        /// <summary>Quantidade de comandas emitidas no plano pagamento à vontade do cliente.</summary>
         public Int32 QuantidadeAVontade => Pesagens.Count(p => p.AVontade);
 
-        /// <summary>M√©dia dos pesos aferidos s√≥ das comandas √Ý vontade do cliente.</summary>
+        /// <summary>Média dos pesos aferidos só das comandas à vontade do cliente.</summary>
         public Decimal PesoMedioAVontade => Media(Pesagens.Where(p => p.AVontade).Select(p => p.PesoAferido));
 
         /// <summary>Ticket médio: total médio por comanda.</summary>

@@ -6,9 +6,9 @@ using BalancaAutomatica.Impressao.Dados.Comanda;
 namespace BalancaAutomatica.Impressao.Dados.Relatorios
 {
     /// <summary>
-    /// Dados do relat√≥rio "Faturamento": as comandas de um intervalo de datas, agrupadas
-    /// pelo que o cabe√ßalho mostra como primeira coluna. Os totais e m√©dias da se√ß√£o
-    /// s√£o propriedades, como em <see cref="DadosRelatorioDiario"/>.
+    /// Dados do relatório "Faturamento": as comandas de um intervalo de datas, agrupadas
+    /// pelo que o cabeçalho mostra como primeira coluna. Os totais e médias da seção
+    /// são propriedades, como em <see cref="DadosRelatorioDiario"/>.
     /// </summary>
     public sealed class DadosRelatorioFaturamento
     {
@@ -36,7 +36,7 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
         public Decimal FaturamentoTotal => Itens.Sum(i => i.FaturamentoTotal);
     }
 
-    /// <summary>Uma linha do agrupamento: a coluna do cabe√ßalho e os n√∫meros da linha.</summary>
+    /// <summary>Uma linha do agrupamento: a coluna do cabeçalho e os números da linha.</summary>
     public sealed class ItemRelatorioFaturamento
     {
         /// <summary>O que cabe na coluna do cabeçalho, já formatado.</summary>

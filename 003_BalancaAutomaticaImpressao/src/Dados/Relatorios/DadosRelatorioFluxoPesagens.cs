@@ -7,17 +7,17 @@ using BalancaAutomatica.Impressao.Dados.Comanda;
 namespace BalancaAutomatica.Impressao.Dados.Relatorios
 {
     /// <summary>
-    /// Dados do relat√≥rio "Fluxo de Pesagens": as comandas de um intervalo de datas,
-    /// agrupadas por hor√°rio do dia e por dia da semana, para mostrar os momentos em
-    /// que os clientes mais procuram o restaurante. Os indicadores derivados ‚Äî m√©dia
-    /// de comandas por dia, peso e faturamento m√©dios ‚Äî s√£o propriedades, como em
+    /// Dados do relatório "Fluxo de Pesagens": as comandas de um intervalo de datas,
+    /// agrupadas por horário do dia e por dia da semana, para mostrar os momentos em
+    /// que os clientes mais procuram o restaurante. Os indicadores derivados — média
+    /// de comandas por dia, peso e faturamento médios — são propriedades, como em
     /// <see cref="DadosRelatorioDiario"/>.
     /// </summary>
     public sealed class DadosRelatorioFluxoPesagens
     {
         public DadosEmpresa Empresa { get; set; } = new();
 
-        /// <summary>In√≠cio do intervalo final do relat√≥rio.</summary>
+        /// <summary>Início do intervalo final do relatório.</summary>
         public DateTime Inicio { get; set; }
 
         /// <summary>Fim do intervalo do relatório.</summary>
@@ -33,11 +33,11 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
         /// <summary>Soma das quantidades médias de comandas de todos os itens.</summary>
         public Decimal MediaComandasTotal => Itens.Sum(i => i.QuantidadeMediaComandasEmitidas);
 
-        /// <summary>Peso aferido m√©dio por comanda de todos os itens.</summary>
+        /// <summary>Peso aferido médio por comanda de todos os itens.</summary>
         public Decimal PesoMedioComandasTotal =>
             Dividir(Itens.Sum(i => i.PesoTotalAferido), Itens.Sum(i => i.QuantidadeComandasEmitidas));
 
-        /// <summary>Faturamento m√©dio por comanda de todos os itens.</summary>
+        /// <summary>Faturamento médio por comanda de todos os itens.</summary>
         public Decimal FaturamentoMedioComandasTotal =>
             Dividir(Itens.Sum(i => i.FaturamentoTotal), Itens.Sum(i => i.QuantidadeComandasEmitidas));
 
@@ -51,10 +51,10 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
             divisor == 0 ? Decimal.Zero : valor / divisor;
     }
 
-    /// <summary>Uma linha do relat√≥rio: o hor√°rio (ou o dia da semana) e os n√∫meros da linha.</summary>
+    /// <summary>Uma linha do relatório: o horário (ou o dia da semana) e os números da linha.</summary>
     public sealed class ItemRelatorioFluxoPesagens
     {
-        /// <summary>O que cabe na coluna do cabe√ßalho, por exemplo <c>HH:00</c> ou <c>Segunda</c>.</summary>
+        /// <summary>O que cabe na coluna do cabeçalho, por exemplo <c>HH:00</c> ou <c>Segunda</c>.</summary>
         public String Titulo { get; set; }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
         /// </summary>
         public Boolean PorHora { get; set; }
 
-        /// <summary>Quantidade de dias do intervalo final do relat√≥rio em que este hor√°rio (ou dia da semana) ocorreu.</summary>
+        /// <summary>Quantidade de dias do intervalo final do relatório em que este horário (ou dia da semana) ocorreu.</summary>
         public Int32 QuantidadeDiasAvaliados { get; set; }
 
         /// <summary>
@@ -74,23 +74,23 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
         public Decimal PesoTotalAferido { get; set; }
         public Decimal FaturamentoTotal { get; set; }
 
-        /// <summary>Quantidade m√©dia de comandas emitidas: o total do intervalo dividido pela quantidade de dias avaliados.</summary>
+        /// <summary>Quantidade média de comandas emitidas: o total do intervalo dividido pela quantidade de dias avaliados.</summary>
         public Decimal QuantidadeMediaComandasEmitidas =>
             DadosRelatorioFluxoPesagens.Dividir(QuantidadeComandasEmitidas, QuantidadeDiasAvaliados);
 
-        /// <summary>Peso aferido m√©dio ao dia: o total do intervalo dividido pela quantidade de dias avaliados.</summary>
+        /// <summary>Peso aferido médio ao dia: o total do intervalo dividido pela quantidade de dias avaliados.</summary>
         public Decimal PesoMedioAferido =>
             DadosRelatorioFluxoPesagens.Dividir(PesoTotalAferido, QuantidadeDiasAvaliados);
 
-        /// <summary>Faturamento m√©dio ao dia: o total do intervalo dividido pela quantidade de dias avaliados.</summary>
+        /// <summary>Faturamento médio ao dia: o total do intervalo dividido pela quantidade de dias avaliados.</summary>
         public Decimal FaturamentoMedio =>
             DadosRelatorioFluxoPesagens.Dividir(FaturamentoTotal, QuantidadeDiasAvaliados);
 
-        /// <summary>Peso aferido m√©dio por comanda do intervalo: o total do intervalo dividido pela quantidade de comandas emitidas.</summary>
+        /// <summary>Peso aferido médio por comanda do intervalo: o total do intervalo dividido pela quantidade de comandas emitidas.</summary>
         public Decimal PesoMedioAferidoPorComanda =>
             DadosRelatorioFluxoPesagens.Dividir(PesoTotalAferido, QuantidadeComandasEmitidas);
 
-        /// <summary>Faturamento m√©dio por comanda do intervalo: o total do intervalo dividido pela quantidade de comandas emitidas.</summary>
+        /// <summary>Faturamento médio por comanda do intervalo: o total do intervalo dividido pela quantidade de comandas emitidas.</summary>
         public Decimal FaturamentoMedioPorComanda =>
             DadosRelatorioFluxoPesagens.Dividir(FaturamentoTotal, QuantidadeComandasEmitidas);
 
@@ -101,7 +101,7 @@ namespace BalancaAutomatica.Impressao.Dados.Relatorios
             PorHora = true,
         };
 
-        /// <summary>Uma linha de dia da semana, com o nome por extenso em portugu√™s e inicial mai√∫scula.</summary>
+        /// <summary>Uma linha de dia da semana, com o nome por extenso em português e inicial maiúscula.</summary>
         public static ItemRelatorioFluxoPesagens DoDiaDaSemana(DayOfWeek dia)
         {
             // The name always comes from the pt-BR culture, whatever the current culture is, and

@@ -6,8 +6,8 @@ using BalancaAutomatica.Impressao.Dados.Comanda;
 namespace BalancaAutomatica.Impressao.Dados.Relatorios
 {
     /// <summary>
-    /// Dados do relat√≥rio "Listagem das Pesagens": as comandas de um intervalo de
-    /// datas, com os totais de rodap√© como propriedades, como em
+    /// Dados do relatório "Listagem das Pesagens": as comandas de um intervalo de
+    /// datas, com os totais de rodapé como propriedades, como em
     /// <see cref="DadosRelatorioDiario"/>.
     /// </summary>
     public sealed class DadosRelatorioListagemPesagens
