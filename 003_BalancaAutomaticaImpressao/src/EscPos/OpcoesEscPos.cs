@@ -250,7 +250,7 @@ public sealed class CodificadorEscPos
                 Gs,
                 (byte)'v',
                 (byte)'0',
-                (byte)0,
+                0,
                 (byte)(raster.BytesPorLinha & 0xFF),
                 (byte)(raster.BytesPorLinha >> 8),
                 (byte)(altura & 0xFF),
@@ -267,7 +267,7 @@ public sealed class CodificadorEscPos
         if (codigo.Tipo == TipoCodigoBarras.Ean13)
         {
             // Tipo 67 codifica os 12 dígitos; o DV é calculado pela impressora.
-            mensagem.AddRange([0x1D, 0x6B, 0x43, 12]);
+            mensagem.AddRange([Gs, 0x6B, 0x43, 12]);
             // Only the first 12 characters are sent, because the printer appends the check digit
             // itself.
             mensagem.AddRange(Encoding.ASCII.GetBytes(codigo.Valor[..12]));
@@ -277,11 +277,10 @@ public sealed class CodificadorEscPos
             // Tipo 73 (CODE128) com o conjunto B; "{" é escapado como "{{".
             var payload = Encoding.ASCII.GetBytes("{B" + codigo.Valor.Replace("{", "{{"));
             // The length is a single byte n that counts the "{B" prefix and any doubled "{".
-            mensagem.AddRange([0x1D, 0x6B, 0x49, (byte)payload.Length]);
+            mensagem.AddRange([Gs, 0x6B, 0x49, (byte)payload.Length]);
             mensagem.AddRange(payload);
         }
 
-        var data = mensagem.ToArray();
         var larguraModulo = SimbologiaCodigoBarras.LarguraModulo(
             codigo.Tipo,
             codigo.Valor,
@@ -297,7 +296,7 @@ public sealed class CodificadorEscPos
         Escrever(saida, Gs, (byte)'f', 1);
         Escrever(saida, Gs, (byte)'h', (byte)alturaModulos);
         Escrever(saida, Gs, (byte)'w', (byte)larguraModulo);
-        saida.Write(data);
+        saida.Write(mensagem.ToArray());
         saida.WriteByte(Lf);
         Escrever(saida, Esc, (byte)'a', 0);
     }

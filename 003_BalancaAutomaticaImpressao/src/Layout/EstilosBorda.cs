@@ -145,23 +145,23 @@ internal static class EstilosBorda
             // matters.
             bordas.Definir(V, H, V, H, X, X, X, X);
             var topo = celula.Linha == 0;
-            var base2 = celula.Linha == grade.Linhas.Count - 1;
+            var baixo = celula.Linha == grade.Linhas.Count - 1;
             var esq = celula.Coluna == 0;
             var dir = celula.Coluna == grade.Colunas.Count - 1;
             if (topo) bordas.Topo = null;
-            if (base2) bordas.Base = null;
+            if (baixo) bordas.Base = null;
             if (esq) bordas.Esquerda = null;
             if (dir) bordas.Direita = null;
             // Outer corners are removed first, then the corners that still touch an inner divider
             // are rewritten just below.
             if (topo && esq) bordas.SuperiorEsquerda = null;
             if (topo && dir) bordas.SuperiorDireita = null;
-            if (base2 && esq) bordas.InferiorEsquerda = null;
-            if (base2 && dir) bordas.InferiorDireita = null;
+            if (baixo && esq) bordas.InferiorEsquerda = null;
+            if (baixo && dir) bordas.InferiorDireita = null;
             // A top-row corner that is not on the left edge sits where an inner vertical meets the
             // outline, so it keeps the vertical stroke only.
             if (topo && !esq) bordas.SuperiorEsquerda = V;
-            if (base2 && !esq) bordas.InferiorEsquerda = V;
+            if (baixo && !esq) bordas.InferiorEsquerda = V;
             // A left or right corner below the first row meets an inner horizontal line, so it
             // draws that line instead of a junction.
             if (esq && !topo) bordas.SuperiorEsquerda = H;

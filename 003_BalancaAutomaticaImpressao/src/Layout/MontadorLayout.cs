@@ -87,8 +87,8 @@ internal sealed class MontadorLayout(int colunasNormal, byte[]? logo, TipoCodigo
             {
                 switch (filho)
                 {
-                    case IText texto1:
-                        texto.Append(texto1.Data);
+                    case IText trecho:
+                        texto.Append(trecho.Data);
                         break;
                     case IElement { LocalName: "br" }:
                         // A br always adds a line, even an empty one, so consecutive br elements
@@ -103,8 +103,8 @@ internal sealed class MontadorLayout(int colunasNormal, byte[]? logo, TipoCodigo
                         // logo with no image.
                         emitiu = true;
                         break;
-                    case IElement bloco1:
-                        Percorrer(bloco1); // span etc.: herda o estilo do elemento envolvente
+                    case IElement envolvente:
+                        Percorrer(envolvente); // span etc.: herda o estilo do elemento envolvente
                         break;
                 }
             }
@@ -198,9 +198,9 @@ internal sealed class MontadorLayout(int colunasNormal, byte[]? logo, TipoCodigo
         if (conteudo.Length == 0) return;
 
         // Hyphens are stripped, so "ean-13" and "EAN13" both match "ean13".
-        var type = (elemento.GetAttribute("type") ?? elemento.GetAttribute("tipo"))?
+        var nomeTipo = (elemento.GetAttribute("type") ?? elemento.GetAttribute("tipo"))?
             .Replace("-", string.Empty).Trim().ToLowerInvariant();
-        var tipo = type switch
+        var tipo = nomeTipo switch
         {
             "ean13" => TipoCodigoBarras.Ean13,
             "code128" => TipoCodigoBarras.Code128,
@@ -224,8 +224,8 @@ internal sealed class MontadorLayout(int colunasNormal, byte[]? logo, TipoCodigo
             {
                 switch (filho)
                 {
-                    case IText texto1:
-                        texto.Append(texto1.Data);
+                    case IText trecho:
+                        texto.Append(trecho.Data);
                         break;
                     case IElement { LocalName: "br" }:
                         texto.Append(' ');

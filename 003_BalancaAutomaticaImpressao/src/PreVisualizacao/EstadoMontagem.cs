@@ -41,7 +41,7 @@ internal sealed class EstadoMontagem
         _inicioFolha = Y;
         // Reserves a 16-unit top band at the start of each sheet. A second call inside the same
         // sheet returns early, so the band is reserved only once.
-        Y += 16d;
+        Y += MontadorPreVisualizacao.MargemSuperior;
     }
 
     /// <summary>Fecha a folha corrente na posicao do corte.</summary>
@@ -68,7 +68,7 @@ internal sealed class EstadoMontagem
             // The 24-unit bottom margin is added only when a sheet is still open. For example, a
             // sheet opened at Y=0 (cursor moves to 16) with content ending at 100 closes at 124,
             // giving sheet (0, 124).
-            Y += 24d;
+            Y += MontadorPreVisualizacao.MargemInferior;
             FecharFolha(Y);
         }
 

@@ -23,15 +23,13 @@ internal sealed class ContextoTemplate : TemplateContext
     /// </summary>
     public override string? ObjectToString(object? value, bool nested = false)
     {
-        var texto = value switch
+        return value switch
         {
             DateTime data => data.ToString("dd/MM/yyyy HH:mm:ss", RenderizadorTemplate.Cultura),
             DateTimeOffset data => data.ToString("dd/MM/yyyy HH:mm:ss", RenderizadorTemplate.Cultura),
             HtmlBruto html => html.Html,
             _ => base.ObjectToString(value, nested) ?? string.Empty
         };
-
-        return texto;
     }
 
     /// <summary>

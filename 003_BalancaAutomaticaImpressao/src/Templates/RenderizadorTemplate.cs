@@ -63,7 +63,7 @@ public static class RenderizadorTemplate
     private static Template Analisar(string template)
     {
         // Keyed by the full template text; only templates that parse without errors are cached.
-        if (Cache.TryGetValue(template, out var bem)) return bem;
+        if (Cache.TryGetValue(template, out var cacheado)) return cacheado;
         var compilado = Template.Parse(template);
         if (compilado.HasErrors)
             throw new ExcecaoTemplate(Erros(compilado.Messages), null);
