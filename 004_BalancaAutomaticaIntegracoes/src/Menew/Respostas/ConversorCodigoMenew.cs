@@ -19,8 +19,8 @@ internal sealed class ConversorCodigoMenew : JsonConverter<decimal?>
             // lands in default and yields null.
             case JsonTokenType.String
                 when int.TryParse(reader.GetString(), NumberStyles.Integer, CultureInfo.InvariantCulture,
-                    out int texto):
-                return texto;
+                    out int inteiro):
+                return inteiro;
 
             case JsonTokenType.Number
                 when reader.TryGetDecimal(out decimal numero):

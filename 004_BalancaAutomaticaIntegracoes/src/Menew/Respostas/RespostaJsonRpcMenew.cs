@@ -98,7 +98,7 @@ internal static class RespostasMenew
         return resposta.Error switch
         {
             { Texto: { } texto } when !string.IsNullOrWhiteSpace(texto) => texto,
-            { Objeto.Message: { } objeto } => objeto,
+            { Objeto.Message: { } mensagem } => mensagem,
             _ => resposta.Result?.Objeto?.Message
         };
     }

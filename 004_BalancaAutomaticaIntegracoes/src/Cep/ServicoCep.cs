@@ -40,7 +40,7 @@ public interface IServicoCep
 /// <summary>Implementação de <see cref="IServicoCep"/> que cacheia por instância e deduplica consultas concorrentes.</summary>
 public class ServicoCep(IApiViaCep apiViaCep) : IServicoCep
 {
-    private const int _tamanhoCep = 8;
+    private const int TamanhoCep = 8;
 
     /// <summary>
     /// Only successful lookups are stored; null results are never cached, so an unknown or failed
@@ -57,10 +57,10 @@ public class ServicoCep(IApiViaCep apiViaCep) : IServicoCep
     {
         if (string.IsNullOrWhiteSpace(cep)) return null;
 
-        var cepNormalizado = OnlyDigits(cep);
-        // OnlyDigits keeps at most nine digits, so "12345-678" becomes "12345678" and passes,
+        var cepNormalizado = ApenasDigitos(cep);
+        // ApenasDigitos keeps at most nine digits, so "12345-678" becomes "12345678" and passes,
         // while any input with nine or more digits is rejected rather than truncated.
-        if (cepNormalizado.Length != _tamanhoCep) return null;
+        if (cepNormalizado.Length != TamanhoCep) return null;
 
         if (_cache.TryGetValue(cepNormalizado, out var cacheada)) return cacheada;
 
@@ -89,13 +89,13 @@ public class ServicoCep(IApiViaCep apiViaCep) : IServicoCep
             if (resp.StatusCode == HttpStatusCode.Forbidden) return null;
 
             var json = await resp.Content.ReadAsStringAsync().ConfigureAwait(false);
-            var content = JsonSerializer.Deserialize(json, CepJsonContext.Default.ViaCepDto);
-            if (content is null || content.Erro) return null;
+            var corpo = JsonSerializer.Deserialize(json, CepJsonContext.Default.ViaCepDto);
+            if (corpo is null || corpo.Erro) return null;
 
-            var dto = new RespostaCep(cepNormalizado, content.Logradouro, content.Bairro, content.Localidade, content.Uf, json);
+            var resultado = new RespostaCep(cepNormalizado, corpo.Logradouro, corpo.Bairro, corpo.Localidade, corpo.Uf, json);
 
-            _cache[cepNormalizado] = dto;
-            return dto;
+            _cache[cepNormalizado] = resultado;
+            return resultado;
         }
         catch
         {
@@ -103,10 +103,10 @@ public class ServicoCep(IApiViaCep apiViaCep) : IServicoCep
         }
     }
 
-    private static string OnlyDigits(string s)
+    private static string ApenasDigitos(string s)
     {
         if (string.IsNullOrEmpty(s)) return string.Empty;
-        Span<char> buf = stackalloc char[_tamanhoCep + 1];
+        Span<char> buf = stackalloc char[TamanhoCep + 1];
         var pos = 0;
         for (var i = 0; i < s.Length && pos < buf.Length; i++)
         {
