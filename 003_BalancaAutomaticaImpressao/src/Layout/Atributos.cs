@@ -14,11 +14,11 @@ internal static class Atributos
         if (string.IsNullOrEmpty(valor)) return padrao;
         // Only the first character of the value is used; if it is not printable, the default is
         // returned.
-        char? caractere = QuebraTexto.Imprimivel(valor![0]);
+        char? caractere = QuebraTexto.Imprimivel(valor[0]);
         return caractere switch
         {
             null => padrao,
-            '\u00A0' => ' ',
+            QuebraTexto.EspacoInquebravel => ' ',
             _ => caractere
         };
     }

@@ -75,7 +75,7 @@ internal sealed class MontadorLayout(int colunasNormal, byte[]? logo, TipoCodigo
             // A call with no text and no pending lines emits nothing unless it is asked to, so an
             // empty paragraph yields one empty block only when nothing else was emitted.
             if (linhas.Count == 0 && !mesmoVazio) return;
-            EmitirParagrafo(paragrafo, string.Join('\n', linhas));
+            EmitirParagrafo(paragrafo, string.Join(QuebraTexto.QuebraForcada, linhas));
             linhas.Clear();
             emitiu = true;
         }
